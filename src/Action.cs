@@ -1,5 +1,4 @@
 using Bentley.DgnPlatformNET;
-using Bentley.DgnPlatformNET.DgnEC;
 using Bentley.DgnPlatformNET.Elements;
 using Bentley.GeometryNET;
 using Bentley.MstnPlatformNET;
