@@ -86,6 +86,18 @@ namespace Bentley.GeometryNET
             return new DVector3d(Y, -X, Z);
         }
 
+        internal double Dot(DVector3d other)
+        {
+            return X * other.X + Y * other.Y + Z * other.Z;
+        }
+
+        /// <summary>The angle in radians between this vector and the other; 0 where one is zero.</summary>
+        internal double AngleTo(DVector3d other)
+        {
+            DVector3d cross = new DVector3d(Y * other.Z - Z * other.Y, Z * other.X - X * other.Z, X * other.Y - Y * other.X);
+            return Math.Atan2(cross.Magnitude, Dot(other));
+        }
+
         /// <summary>Scales all three components to the length; a zero vector stays as it is.</summary>
         public bool TryScaleToLengthInPlace(double length)
         {
@@ -142,9 +154,13 @@ namespace Bentley.GeometryNET
         /// <summary>Largest distance of a stroked chord from its curve; 0 sets no bound.</summary>
         public double ChordTolerance { get; set; }
 
+        /// <summary>Largest angle in radians that one step of a stroked curve turns through.</summary>
+        internal double AngleTolerance;
+
         public void SetDefaults()
         {
             ChordTolerance = 0;
+            AngleTolerance = Math.PI / 8;
         }
 
         /// <summary>The curve options are all the options this stand-in has.</summary>
@@ -199,6 +215,20 @@ namespace Bentley.GeometryNET
 
         /// <summary>The geometry in the drawing's text.</summary>
         internal abstract string Text();
+
+        /// <summary>
+        /// Points at equal steps of u from 0 to 1, in as many steps as both bounds need: no chord
+        /// farther from the curve than the chord tolerance (over a step h a chord is at most
+        /// bend h^2/8 from the curve, bend bounding the length of the second derivative in u), and
+        /// no step turning through more than the angle tolerance of the curve's whole turn.
+        /// </summary>
+        internal static List<DPoint3d> Stroke(Func<double, DPoint3d> pointAt, double bend, double turn, FacetOptions options)
+        {
+            int steps = 1;
+            if (options.ChordTolerance > 0) steps = Math.Max(steps, (int)Math.Ceiling(Math.Sqrt(bend / (8 * options.ChordTolerance))));
+            if (options.AngleTolerance > 0) steps = Math.Max(steps, (int)Math.Ceiling(turn / options.AngleTolerance));
+            return Enumerable.Range(0, steps + 1).Select(i => pointAt((double)i / steps)).ToList();
+        }
     }
 
     /// <summary>A line segment (two points) or a line string.</summary>
@@ -229,6 +259,107 @@ namespace Bentley.GeometryNET
         internal override string Text()
         {
             return string.Join(" ", points.Select(p => DPoint3d.Text(p.X, p.Y, p.Z)));
+        }
+    }
+
+    /// <summary>
+    /// An arc or an ellipse: center + vector0 cos a + vector90 sin a, for a from start through
+    /// sweep, in degrees.
+    /// </summary>
+    internal sealed class Arc : CurvePrimitive
+    {
+        private readonly DPoint3d center;
+        private readonly DVector3d vector0, vector90;
+        private readonly double start, sweep;
+
+        internal Arc(DPoint3d center, DVector3d vector0, DVector3d vector90, double start, double sweep)
+        {
+            this.center = center;
+            this.vector0 = vector0;
+            this.vector90 = vector90;
+            this.start = start;
+            this.sweep = sweep;
+        }
+
+        private DPoint3d PointAt(double degrees)
+        {
+            double angle = degrees / 180 * Math.PI;
+            return center.Plus(vector0, Math.Cos(angle)).Plus(vector90, Math.Sin(angle));
+        }
+
+        internal override List<DPoint3d> Stroke(FacetOptions options)
+        {
+            // The second derivative in u is sweep^2 (vector0 cos a + vector90 sin a), at most
+            // sweep^2 times the largest semi-axis.
+            double a = vector0.Dot(vector0), b = vector90.Dot(vector90), c = vector0.Dot(vector90);
+            double semiAxis = Math.Sqrt((a + b) / 2 + Math.Sqrt((a - b) * (a - b) / 4 + c * c));
+            double turn = Math.Abs(sweep) / 180 * Math.PI;
+            return Stroke(u => PointAt(start + sweep * u), turn * turn * semiAxis, turn, options);
+        }
+
+        internal override string Text()
+        {
+            return string.Join(" ", DPoint3d.Text(center.X, center.Y, center.Z), DPoint3d.Text(vector0.X, vector0.Y, vector0.Z),
+                DPoint3d.Text(vector90.X, vector90.Y, vector90.Z), FormattableString.Invariant($"{start},{sweep}"));
+        }
+    }
+
+    /// <summary>
+    /// A B-spline curve given by its poles: order 4, or the number of poles where there are fewer,
+    /// with clamped uniform knots from 0 to 1.
+    /// </summary>
+    internal sealed class Bspline : CurvePrimitive
+    {
+        private readonly DPoint3d[] poles;
+        private readonly int order;
+        private readonly double[] knots;
+
+        internal Bspline(DPoint3d[] poles)
+        {
+            this.poles = poles;
+            order = Math.Min(4, poles.Length);
+            int spans = poles.Length - order + 1;
+            knots = Enumerable.Range(1 - order, poles.Length + order).Select(i => Math.Min(Math.Max(i, 0), spans) / (double)spans).ToArray();
+        }
+
+        /// <summary>de Boor's evaluation.</summary>
+        private DPoint3d PointAt(double u)
+        {
+            int span = order - 1;
+            while (span < poles.Length - 1 && u >= knots[span + 1]) span++;
+            DPoint3d[] points = new DPoint3d[order];
+            Array.Copy(poles, span - order + 1, points, 0, order);
+            for (int r = 1; r < order; r++)
+            {
+                for (int j = order - 1; j >= r; j--)
+                {
+                    int i = j + span - order + 1;
+                    double alpha = (u - knots[i]) / (knots[i + order - r] - knots[i]);
+                    points[j] = points[j - 1].Plus(new DVector3d(points[j - 1], points[j]), alpha);
+                }
+            }
+            return points[order - 1];
+        }
+
+        internal override List<DPoint3d> Stroke(FacetOptions options)
+        {
+            // The poles of the second derivative bound its length; the control polygon's turn
+            // bounds the curve's.
+            double bend = 0, turn = 0;
+            for (int i = 0; i + 2 < poles.Length; i++)
+            {
+                DVector3d leg = new DVector3d(poles[i], poles[i + 1]), next = new DVector3d(poles[i + 1], poles[i + 2]);
+                double first = (order - 1) / (knots[i + order] - knots[i + 1]), second = (order - 1) / (knots[i + order + 1] - knots[i + 2]);
+                DVector3d change = new DVector3d(second * next.X - first * leg.X, second * next.Y - first * leg.Y, second * next.Z - first * leg.Z);
+                bend = Math.Max(bend, change.Magnitude * (order - 2) / (knots[i + order] - knots[i + 2]));
+                turn += leg.AngleTo(next);
+            }
+            return Stroke(PointAt, bend, turn, options);
+        }
+
+        internal override string Text()
+        {
+            return new LineString(poles, false).Text();
         }
     }
 }

@@ -5,7 +5,8 @@
 //
 // The drawing: a first line "UorPerMaster N", then one element a line,
 // "TYPE | level color weight style | x,y,z x,y,z ...", coordinates in UORs; the point lists of a
-// complex element's components are separated by ';'.
+// complex element's components are separated by ';'. An Arc or an Ellipse is
+// "center vector0 vector90 start,sweep", a Bspline Curve its poles.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -61,14 +62,28 @@ namespace Bentley.MstnPlatformNET
                 string[] fields = line.Split('|');
                 if (fields.Length == 1)
                 {
-                    model.UorPerMaster = Number(line.Trim().Split(' ').Last());
+                    model.UorPerMaster = Numbers(line.Trim().Split(' ').Last())[0];
                     continue;
                 }
                 int[] properties = fields[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
-                DPoint3d[][] parts = fields[2].Split(';').Select(part => part.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Point).ToArray()).ToArray();
+                double[][][] parts = fields[2].Split(';').Select(part => part.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Numbers).ToArray()).ToArray();
                 string type = fields[0].Trim();
-                Element element = new Element(model, type, parts.Select(points => new LineString(points, type == "Line")).ToArray());
-                if (type == "Shape") element = new ShapeElement(model, null, parts[0]);
+                CurvePrimitive[] geometry;
+                switch (type)
+                {
+                    case "Arc":
+                    case "Ellipse":
+                        double[][] arc = parts[0];
+                        geometry = new CurvePrimitive[] { new Arc(Point(arc[0]), new DVector3d(new DPoint3d(), Point(arc[1])), new DVector3d(new DPoint3d(), Point(arc[2])), arc[3][0], arc[3][1]) };
+                        break;
+                    case "Bspline Curve":
+                        geometry = new CurvePrimitive[] { new Bspline(parts[0].Select(Point).ToArray()) };
+                        break;
+                    default:
+                        geometry = parts.Select(points => new LineString(points.Select(Point), type == "Line")).ToArray();
+                        break;
+                }
+                Element element = type == "Shape" ? new ShapeElement(model, null, parts[0].Select(Point).ToArray()) : new Element(model, type, geometry);
                 element.Level = properties[0];
                 element.Color = properties[1];
                 element.Weight = properties[2];
@@ -77,15 +92,15 @@ namespace Bentley.MstnPlatformNET
             }
         }
 
-        private static DPoint3d Point(string text)
+        private static DPoint3d Point(double[] coordinates)
         {
-            double[] coordinates = text.Split(',').Select(Number).ToArray();
             return new DPoint3d(coordinates[0], coordinates[1], coordinates[2]);
         }
 
-        private static double Number(string text)
+        /// <summary>The numbers of a word such as x,y,z.</summary>
+        private static double[] Numbers(string word)
         {
-            return double.Parse(text, CultureInfo.InvariantCulture);
+            return word.Split(',').Select(number => double.Parse(number, CultureInfo.InvariantCulture)).ToArray();
         }
     }
 }
