@@ -38,7 +38,6 @@ namespace Bentley.MstnPlatformNET
         {
             string[] words = keyin.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             string line = string.Join(" ", words);
-            string command = keyins.Keys.Where(c => line == c || line.StartsWith(c + " ")).OrderByDescending(c => c.Length).FirstOrDefault();
             if (words.Length > 2 && words[0] == "mdl" && words[1] == "load")
                 Load(words[2], words.Skip(3).ToArray());
             else if (line == "choose all")
@@ -50,10 +49,15 @@ namespace Bentley.MstnPlatformNET
                 model.Elements.ForEach(element => Console.WriteLine(element.Text()));
             else if (line == "exit")
                 Application.Exit();
-            else if (command != null)
-                keyins[command].Invoke(null, new object[] { line.Substring(command.Length).Trim() });
             else
-                Console.WriteLine("Unknown key-in: " + keyin);
+            {
+                // An add-in's key-in: the longest command that the line starts with.
+                string command = keyins.Keys.Where(c => line == c || line.StartsWith(c + " ")).OrderByDescending(c => c.Length).FirstOrDefault();
+                if (command == null)
+                    Console.WriteLine("Unknown key-in: " + keyin);
+                else
+                    keyins[command].Invoke(null, new object[] { line.Substring(command.Length).Trim() });
+            }
         }
 
         /// <summary>
