@@ -68,22 +68,24 @@ namespace Bentley.MstnPlatformNET
                 int[] properties = fields[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
                 double[][][] parts = fields[2].Split(';').Select(part => part.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(Numbers).ToArray()).ToArray();
                 string type = fields[0].Trim();
-                CurvePrimitive[] geometry;
+                Element element;
                 switch (type)
                 {
                     case "Arc":
                     case "Ellipse":
                         double[][] arc = parts[0];
-                        geometry = new CurvePrimitive[] { new Arc(Point(arc[0]), new DVector3d(new DPoint3d(), Point(arc[1])), new DVector3d(new DPoint3d(), Point(arc[2])), arc[3][0], arc[3][1]) };
+                        element = new Element(model, type, new Arc(Point(arc[0]), new DVector3d(new DPoint3d(), Point(arc[1])), new DVector3d(new DPoint3d(), Point(arc[2])), arc[3][0], arc[3][1]));
                         break;
                     case "Bspline Curve":
-                        geometry = new CurvePrimitive[] { new Bspline(parts[0].Select(Point).ToArray()) };
+                        element = new Element(model, type, new Bspline(parts[0].Select(Point).ToArray()));
+                        break;
+                    case "Shape":
+                        element = new ShapeElement(model, null, parts[0].Select(Point).ToArray());
                         break;
                     default:
-                        geometry = parts.Select(points => new LineString(points.Select(Point), type == "Line")).ToArray();
+                        element = new Element(model, type, parts.Select(points => new LineString(points.Select(Point), type == "Line")).ToArray());
                         break;
                 }
-                Element element = type == "Shape" ? new ShapeElement(model, null, parts[0].Select(Point).ToArray()) : new Element(model, type, geometry);
                 element.Level = properties[0];
                 element.Color = properties[1];
                 element.Weight = properties[2];
