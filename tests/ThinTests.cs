@@ -48,6 +48,12 @@ namespace Tests
         {
             window.Controls["Tolerance"].Text = tolerance;
             ((Button)window.Controls["Thin"]).PerformClick();
+            return ViewLines();
+        }
+
+        /// <summary>The lines that the view has printed.</summary>
+        private string[] ViewLines()
+        {
             return view.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
         }
 
@@ -115,7 +121,7 @@ namespace Tests
             Assert.Empty(Thin("0,01"));
             Assert.Equal("Select elements to thin", message);
             Session.Instance.Keyin("update view extended");
-            Assert.Equal(new[] { LineString }, view.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+            Assert.Equal(new[] { LineString }, ViewLines());
         }
 
         [Fact]
