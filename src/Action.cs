@@ -14,10 +14,10 @@ namespace thinelement
     public class Action
     {
         /// <summary>
-        /// Captured once when the class is first used, so a later change of active model is not
-        /// picked up by Uor or by element creation.
+        /// The session's active model at each use, so Uor and element creation follow a change of
+        /// active model.
         /// </summary>
-        public static DgnModel model = Session.Instance.GetActiveDgnModel();
+        public static DgnModel model { get { return Session.Instance.GetActiveDgnModel(); } }
 
         public static double Uor()
         {
@@ -151,10 +151,10 @@ namespace thinelement
                 Boolean valid = curvePrimitive.TryGetLineString(pointsPerLine); //Переводит кривую в массив из точек, в переменную pointsPerLine
                 points.AddRange(pointsPerLine);
             }
-            // Distinct keeps the first occurrence of each exact point in order, so the joint
-            // shared by consecutive primitives appears once; a closed shape also loses its
-            // repeated closing point.
-            return points.Distinct().ToList(); //Удаление дублирующихся точек и перевод в массив
+            // Only a point equal to the one before it is dropped, so the joint shared by
+            // consecutive primitives appears once, while a vertex that is visited again, such as
+            // a closed element's closing point, stays.
+            return points.Where((point, k) => k == 0 || !point.Equals(points[k - 1])).ToList(); //Удаление дублирующихся точек и перевод в массив
         }
 
         public static void ShowDialog(string unparsed)
@@ -214,33 +214,37 @@ namespace thinelement
             }
 
             // Above 5000 points the list is cut into 5000-point line strings plus one remainder,
-            // for example 16000 points become 5000+5000+5000+1000.
+            // each starting at the point where the one before ends, for example 16000 points
+            // become 5000+5000+5000+1003.
             if ((type == ElementType.Arc || type == ElementType.BSpline || type == ElementType.ComplexChain || type == ElementType.Line || type == ElementType.LineString) && vertList.Count > 5000)
-            //Для элементов с >5000 вершинами делается составной элемент (Line String 5000+5000+5000+1000)
+            //Для элементов с >5000 вершинами делается составной элемент (Line String 5000+5000+5000+1003)
             //Нужно, т.к. в Micro Station нельзя создать элемент с таким кол-вом вершин
             {
                 ComplexStringElement complexStringElement = new ComplexStringElement(Action.model, null);
-                // Consecutive chunks share no point, so each join between components is a separate
-                // gap segment.
-                int n = vertList.Count / 5000;
+                // Consecutive chunks share their joint point, so chunk j starts at index 4999*j.
+                int n = (vertList.Count - 1) / 4999;
                 for (int j = 0; j < n; j++)
                 {
                     DPoint3d[] points = new DPoint3d[5000];
                     for (int i = 0; i < 5000; i++)
                     {
-                        points[i] = vertList[i + 5000 * j];
+                        points[i] = vertList[i + 4999 * j];
                     }
                     LineStringElement lineStringElement = new LineStringElement(Action.model, null, points);
                     complexStringElement.AddComponentElement(lineStringElement);
                 }
-                // When the count is a multiple of 5000 this remainder array is empty.
-                DPoint3d[] points2 = new DPoint3d[vertList.Count % 5000];
-                for (int j = 0; j < vertList.Count % 5000; j++)
+                // The remainder starts at the last chunk's end; it is added only where it holds a
+                // segment, that is, two points or more.
+                DPoint3d[] points2 = new DPoint3d[vertList.Count - 4999 * n];
+                for (int j = 0; j < vertList.Count - 4999 * n; j++)
                 {
-                    points2[j] = vertList[j + 5000 * n];
+                    points2[j] = vertList[j + 4999 * n];
                 }
-                LineStringElement lineStringElement2 = new LineStringElement(Action.model, null, points2);
-                complexStringElement.AddComponentElement(lineStringElement2);
+                if (points2.Length > 1)
+                {
+                    LineStringElement lineStringElement2 = new LineStringElement(Action.model, null, points2);
+                    complexStringElement.AddComponentElement(lineStringElement2);
+                }
                 setter.Apply(complexStringElement);
 
                 element.DeleteFromModel();
@@ -270,28 +274,32 @@ namespace thinelement
             }
 
             // Large closed results are assembled from 5000-point line strings the same way as open
-            // ones, but inside a complex shape.
+            // ones, but inside a complex shape; the list ends at its closing point, so the last
+            // component ends where the first begins.
             if ((type == ElementType.Shape || type == ElementType.ComplexShape) && vertList.Count > 5000) //Залитые элементы >5000 вершин
             {
                 ComplexShapeElement complexShapeElement = new ComplexShapeElement(Action.model, null);
-                int n = vertList.Count / 5000;
+                int n = (vertList.Count - 1) / 4999;
                 for (int j = 0; j < n; j++)
                 {
                     DPoint3d[] points = new DPoint3d[5000];
                     for (int i = 0; i < 5000; i++)
                     {
-                        points[i] = vertList[i + 5000 * j];
+                        points[i] = vertList[i + 4999 * j];
                     }
                     LineStringElement lineStringElement = new LineStringElement(Action.model, null, points);
                     complexShapeElement.AddComponentElement(lineStringElement);
                 }
-                DPoint3d[] points2 = new DPoint3d[vertList.Count % 5000];
-                for (int j = 0; j < vertList.Count % 5000; j++)
+                DPoint3d[] points2 = new DPoint3d[vertList.Count - 4999 * n];
+                for (int j = 0; j < vertList.Count - 4999 * n; j++)
                 {
-                    points2[j] = vertList[j + 5000 * n];
+                    points2[j] = vertList[j + 4999 * n];
                 }
-                LineStringElement lineStringElement2 = new LineStringElement(Action.model, null, points2);
-                complexShapeElement.AddComponentElement(lineStringElement2);
+                if (points2.Length > 1)
+                {
+                    LineStringElement lineStringElement2 = new LineStringElement(Action.model, null, points2);
+                    complexShapeElement.AddComponentElement(lineStringElement2);
+                }
 
                 setter.Apply(complexShapeElement);
 

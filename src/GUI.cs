@@ -21,9 +21,9 @@ namespace thinelement
             Tolerance.Text = Tolerance.Text.Replace(",", ds);
             Tolerance.Text = Tolerance.Text.Replace(".", ds);
             double tol;
-            // An empty box becomes 0 and is written back, so the parse below never sees an empty
-            // string.
-            if (Tolerance.Text == string.Empty)
+            // Text that is no number, such as an empty box or a lone separator, becomes 0 and is
+            // written back, so the parse below always succeeds.
+            if (!double.TryParse(Tolerance.Text, out tol))
             {
                 tol = 0;
                 Tolerance.Text = tol.ToString();

@@ -9,12 +9,11 @@ namespace thinelement
     public static class Topology
     {
         /// <summary>
-        /// Both fields are read once, when the class is first used, so later changes to the active
-        /// file or model are not seen here; every element created below belongs to this captured
-        /// model.
+        /// The file is read once, when the class is first used. The model is the session's active
+        /// model at each use, so every element created below belongs to the model active then.
         /// </summary>
         private static DgnFile file = Session.Instance.GetActiveDgnFile();
-        private static DgnModel model = Session.Instance.GetActiveDgnModel();
+        private static DgnModel model { get { return Session.Instance.GetActiveDgnModel(); } }
 
         public static bool IsInsidePolygonXY(DPoint3d point, List<DPoint3d> polygonVertices)
         {
@@ -35,9 +34,10 @@ namespace thinelement
                 polygonSegment.StartPoint = polygonVertices[i];
                 polygonSegment.EndPoint = polygonVertices[i + 1];
                 exists = DSegment3d.IntersectXY(pointsSegment, polygonSegment, out frac, out pointOfInterceptionToPoint, out fracOfIntersectionForside, out poidOfIntersectionForside);
-                // The fractions must be strictly between 0 and 1 on both segments, so a crossing
-                // exactly at a polygon vertex or at the tested point is not counted.
-                if (exists & frac > 0 & frac < 1 & fracOfIntersectionForside > 0 & fracOfIntersectionForside < 1)  // counting intersections only inside both segments
+                // A side is counted when it meets the ray beyond the point and has exactly one end
+                // above the ray, so a vertex on the ray counts once where the boundary crosses it
+                // and twice or not at all where the boundary only touches it.
+                if (exists & frac > 0 & frac < 1 & (polygonSegment.StartPoint.Y > point.Y) != (polygonSegment.EndPoint.Y > point.Y))  // counting intersections only inside both segments
                 {
                     numberOfIntersections = numberOfIntersections + 1;
                     exists = false;
@@ -48,7 +48,7 @@ namespace thinelement
             polygonSegment.StartPoint = polygonVertices[polygonVertices.Count - 1];
             polygonSegment.EndPoint = polygonVertices[0];
             exists = DSegment3d.IntersectXY(pointsSegment, polygonSegment, out frac, out pointOfInterceptionToPoint, out fracOfIntersectionForside, out poidOfIntersectionForside);
-            if (exists & frac > 0 & frac < 1 & fracOfIntersectionForside > 0 & fracOfIntersectionForside < 1)
+            if (exists & frac > 0 & frac < 1 & (polygonSegment.StartPoint.Y > point.Y) != (polygonSegment.EndPoint.Y > point.Y))
             {
                 numberOfIntersections = numberOfIntersections + 1;
                 exists = false;
@@ -311,7 +311,7 @@ namespace thinelement
             return offsetBoundaryArea;
         }
         /// <summary>
-        /// Returns units of resolution per master unit for the captured model. Element coordinates
+        /// Returns units of resolution per master unit for the active model. Element coordinates
         /// are in these units, so a master-unit length is multiplied by this value.
         /// </summary>
         public static double UorInMU()
@@ -341,12 +341,14 @@ namespace thinelement
             pointIndexToKeep.Add(lastPoint);
             // For a closed list, whose last point equals the first, recursion runs against the
             // last distinct point, because a zero-length baseline cannot measure distance. The
-            // original last index stays in the keep list.
+            // original last index stays in the keep list, and the last distinct point, an end of
+            // that baseline, is kept as well.
             while (initialPoints[firstPoint].Equals(initialPoints[lastPoint]))    //first and last point out of the way
             {
                 //In the unusual situation that the first and last points are exactly the same
                 --lastPoint;
             }
+            if (lastPoint < initialPoints.Count - 1) pointIndexToKeep.Add(lastPoint);
 
             DouglasPeucker(initialPoints, firstPoint, lastPoint, tolerance, ref pointIndexToKeep); //runs recursive method
             List<DPoint3d> returnPoints = new List<DPoint3d>();

@@ -154,16 +154,19 @@ namespace Tests
         [Fact]
         public void MoreThan5000PointsAreSplitInto5000PointLineStrings()
         {
-            string zigzag = string.Join(" ", Enumerable.Range(0, 5002).Select(i => $"{10 * i},{10 * (i % 2)},0"));
-            Open("Line String | 1 2 3 4 | " + zigzag, "Shape | 5 6 7 8 | " + zigzag);
+            // An arch of 10001 points, every one of them kept at tolerance 0.
+            string arch = string.Join(" ", Enumerable.Range(0, 10001).Select(i => $"{10 * i},{i * (10000 - i)},0"));
+            Open("Line String | 1 2 3 4 | " + arch, "Shape | 5 6 7 8 | " + arch);
             string[] lines = Thin("0");
             Assert.Equal(new[] { "Complex Chain | 1 2 3 4 ", "Complex Shape | 5 6 7 8 " }, lines.Select(line => line.Substring(0, line.LastIndexOf('|'))));
-            foreach (string line in lines)
+            // Each line string starts where the one before ends; the shape's last ends at its first point.
+            foreach (string[] components in lines.Select(line => line.Substring(line.LastIndexOf('|') + 1).Split(';').Select(c => c.Trim()).ToArray()))
             {
-                string[] components = line.Substring(line.LastIndexOf('|') + 1).Split(';');
-                Assert.Equal(new[] { 5000, 2 }, components.Select(c => c.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Length));
-                Assert.Equal("50000,0,0 50010,10,0", components[1].Trim());
+                Assert.Equal(new[] { 5000, 5000 }, components.Take(2).Select(c => c.Split(' ').Length));
+                Assert.StartsWith("49990,24999999,0 ", components[1]);
+                Assert.StartsWith("99980,19996,0 99990,9999,0 100000,0,0", components[2]);
             }
+            Assert.EndsWith("100000,0,0 0,0,0", lines[1]);
         }
     }
 }

@@ -26,6 +26,10 @@ namespace Tests
             Assert.True(Topology.IsInsidePolygonXY(new DPoint3d(5, 5), u));
             Assert.False(Topology.IsInsidePolygonXY(new DPoint3d(40, 5), u));
             Assert.False(Topology.IsInsidePolygonXY(new DPoint3d(15, 20), u));
+            // A vertex on the ray: the diamond's boundary crosses the ray at (20,10) and touches it at (10,0).
+            List<DPoint3d> diamond = Points(10, 0, 20, 10, 10, 20, 0, 10);
+            Assert.True(Topology.IsInsidePolygonXY(new DPoint3d(5, 10), diamond));
+            Assert.False(Topology.IsInsidePolygonXY(new DPoint3d(5, 0), diamond));
         }
 
         [Fact]
