@@ -254,9 +254,9 @@ namespace thinelement
             }
 
 
-            // Closed types with 3 to 5000 points become a single shape; Ellipse is classified yet
-            // falls into no branch here, so it is never replaced.
-            if ((type == ElementType.Shape || type == ElementType.ComplexShape) && vertList.Count <= 5000 && vertList.Count > 2) //Залитые элементы <5000 вершин
+            // Closed types with 3 to 4999 vertices, listed with their closing point, become a single
+            // shape; Ellipse is classified yet falls into no branch here, so it is never replaced.
+            if ((type == ElementType.Shape || type == ElementType.ComplexShape) && vertList.Count <= 5000 && vertList.Count > 3) //Залитые элементы <5000 вершин
             {
                 DPoint3d[] points = new DPoint3d[vertList.Count];
                 for (int j = 0; j < vertList.Count; j++)
