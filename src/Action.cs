@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using static thinelement.Action;
 
 
 namespace thinelement
@@ -130,8 +129,7 @@ namespace thinelement
         //Получение вершин
         // Источник: https://communities.bentley.com/products/bentley_api/w/programming-with-microstation/47376/querying-vertices-of-an-element-from-a-cell
         {
-            CurveVector curveVector1 = CurvePathQuery.ElementToCurveVector(element); //Каждый элемент переводит в массив кривых
-            int count1 = curveVector1.Count;
+            CurveVector curveVector = CurvePathQuery.ElementToCurveVector(element); //Каждый элемент переводит в массив кривых
 
             // The chord tolerance in UORs bounds how far stroked chords may depart from arcs,
             // ellipses and B-splines, so curves become point lists before thinning.
@@ -140,15 +138,15 @@ namespace thinelement
             options.SetDefaults();
             options.ChordTolerance = tolerance;
 
-            CurveVector curveVector2 = curveVector1.Stroke(options); //Переводит кривые в набор примитивов
+            CurveVector strokedCurveVector = curveVector.Stroke(options); //Переводит кривые в набор примитивов
 
             List<DPoint3d> points = new List<DPoint3d>();
             List<DPoint3d> pointsPerLine = new List<DPoint3d>(); //Нужно для добавления к points конкретного кол-ва точек
-            foreach (CurvePrimitive curvePrimitive in curveVector2) //Поиск вершин
+            foreach (CurvePrimitive curvePrimitive in strokedCurveVector) //Поиск вершин
             {
                 // Each primitive's points are written into the shared buffer and then appended; a
                 // primitive that is not a line string adds nothing of its own.
-                Boolean valid = curvePrimitive.TryGetLineString(pointsPerLine); //Переводит кривую в массив из точек, в переменную pointsPerLine
+                curvePrimitive.TryGetLineString(pointsPerLine); //Переводит кривую в массив из точек, в переменную pointsPerLine
                 points.AddRange(pointsPerLine);
             }
             // Only a point equal to the one before it is dropped, so the joint shared by

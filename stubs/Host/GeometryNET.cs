@@ -180,11 +180,6 @@ namespace Bentley.GeometryNET
             this.primitives = primitives.ToList();
         }
 
-        public int Count
-        {
-            get { return primitives.Count; }
-        }
-
         /// <summary>A new path with each primitive stroked into a line string.</summary>
         public CurveVector Stroke(FacetOptions options)
         {
