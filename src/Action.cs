@@ -233,15 +233,15 @@ namespace thinelement
                 }
                 // The remainder starts at the last chunk's end; it is added only where it holds a
                 // segment, that is, two points or more.
-                DPoint3d[] points2 = new DPoint3d[vertList.Count - 4999 * n];
+                DPoint3d[] remainder = new DPoint3d[vertList.Count - 4999 * n];
                 for (int j = 0; j < vertList.Count - 4999 * n; j++)
                 {
-                    points2[j] = vertList[j + 4999 * n];
+                    remainder[j] = vertList[j + 4999 * n];
                 }
-                if (points2.Length > 1)
+                if (remainder.Length > 1)
                 {
-                    LineStringElement lineStringElement2 = new LineStringElement(Action.model, null, points2);
-                    complexStringElement.AddComponentElement(lineStringElement2);
+                    LineStringElement remainderElement = new LineStringElement(Action.model, null, remainder);
+                    complexStringElement.AddComponentElement(remainderElement);
                 }
                 setter.Apply(complexStringElement);
 
@@ -288,15 +288,15 @@ namespace thinelement
                     LineStringElement lineStringElement = new LineStringElement(Action.model, null, points);
                     complexShapeElement.AddComponentElement(lineStringElement);
                 }
-                DPoint3d[] points2 = new DPoint3d[vertList.Count - 4999 * n];
+                DPoint3d[] remainder = new DPoint3d[vertList.Count - 4999 * n];
                 for (int j = 0; j < vertList.Count - 4999 * n; j++)
                 {
-                    points2[j] = vertList[j + 4999 * n];
+                    remainder[j] = vertList[j + 4999 * n];
                 }
-                if (points2.Length > 1)
+                if (remainder.Length > 1)
                 {
-                    LineStringElement lineStringElement2 = new LineStringElement(Action.model, null, points2);
-                    complexShapeElement.AddComponentElement(lineStringElement2);
+                    LineStringElement remainderElement = new LineStringElement(Action.model, null, remainder);
+                    complexShapeElement.AddComponentElement(remainderElement);
                 }
 
                 setter.Apply(complexShapeElement);
