@@ -22,14 +22,13 @@ namespace thinelement
             Tolerance.Text = Tolerance.Text.Replace(".", ds);
             double tol;
             // Text that is no number, such as an empty box or a lone separator, becomes 0 and is
-            // written back, so the parse below always succeeds.
+            // written back.
             if (!double.TryParse(Tolerance.Text, out tol))
             {
                 tol = 0;
                 Tolerance.Text = tol.ToString();
             }
             // The text is taken as master units; Action.Selection converts it to UORs.
-            tol = Convert.ToDouble(Tolerance.Text);
             Action.Selection(tol);
         }
 
