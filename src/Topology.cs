@@ -37,7 +37,7 @@ namespace thinelement
                 // A side is counted when it meets the ray beyond the point and has exactly one end
                 // above the ray, so a vertex on the ray counts once where the boundary crosses it
                 // and twice or not at all where the boundary only touches it.
-                if (exists & frac > 0 & frac < 1 & (polygonSegment.StartPoint.Y > point.Y) != (polygonSegment.EndPoint.Y > point.Y))  // counting intersections only inside both segments
+                if (exists & frac > 0 & frac < 1 & (polygonSegment.StartPoint.Y > point.Y) != (polygonSegment.EndPoint.Y > point.Y))
                 {
                     numberOfIntersections = numberOfIntersections + 1;
                     exists = false;
@@ -316,8 +316,7 @@ namespace thinelement
         /// </summary>
         public static double UorInMU()
         {
-            var mdlRef = model;
-            var info = mdlRef.GetModelInfo();
+            var info = model.GetModelInfo();
             return info.UorPerMaster;
         }
         /// <summary>
